@@ -1,0 +1,3 @@
+public partial class UserControls_PopupHeader : System.Web.UI.UserControl
+{
+}
