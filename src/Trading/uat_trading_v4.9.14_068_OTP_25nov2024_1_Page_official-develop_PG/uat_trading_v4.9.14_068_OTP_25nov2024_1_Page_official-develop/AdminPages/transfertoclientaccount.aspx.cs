@@ -79,6 +79,7 @@ namespace FT.PaymentGateway
         {
             try
             {
+                this.PreRender += new EventHandler(TransferToClientAccount_PreRender);
                 IsTabletRequest = FT.Utility.IsTabletDevice();
                 strCSS = FT.Utility.IncludeCSS("Grid");
 
