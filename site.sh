@@ -52,7 +52,7 @@ case "${1:-}" in
   test)
     start
     dotnet test tests -nologo 2>&1 | tee "$RUN/test.log" || true
-    grep -oE 'Failed: +[0-9]+, Passed: +[0-9]+' "$RUN/test.log" | tail -1 | awk '{print $4 " passed, " $2+0 " failed"; exit ($2 > 0)}'
+    grep -oE 'Failed: +[0-9]+, Passed: +[0-9]+' "$RUN/test.log" | tail -1 | awk '{print $4 " passed, " $2+0 " failed"; exit ($2+0 > 0)}'
     ;;
   *) echo "usage: $0 start|test" >&2; exit 2 ;;
 esac
