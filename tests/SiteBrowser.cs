@@ -21,6 +21,7 @@ namespace PaymentGateway.Tests
         private readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
         public string Html { get; private set; }
         public Uri Url { get; private set; }
+        private (Uri Action, Dictionary<string, string> Fields) lastPost;
 
         public SiteBrowser(string userAgent = "Mozilla/5.0 (X11; Linux x86_64)")
         {
@@ -58,8 +59,14 @@ namespace PaymentGateway.Tests
             {
                 fields[name] = value;
             }
-            string action = Attribute(Regex.Match(Html, "<form [^>]*>").Value, "action");
-            return Show(client.PostAsync(new Uri(Url, action), new FormUrlEncodedContent(fields)).Result);
+            lastPost = (new Uri(Url, Attribute(Regex.Match(Html, "<form [^>]*>").Value, "action")), fields);
+            return Resend();
+        }
+
+        /// <summary>Posts the last form again, as the browser's refresh does.</summary>
+        public SiteBrowser Resend()
+        {
+            return Show(client.PostAsync(lastPost.Action, new FormUrlEncodedContent(lastPost.Fields)).Result);
         }
 
         /// <summary>The texts of a list's options.</summary>

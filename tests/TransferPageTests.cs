@@ -123,6 +123,10 @@ namespace PaymentGateway.Tests
 
             page.PostBack("cmbBankSelection", ("cmbBankSelection", "ICICI"));
             Assert.Equal(new List<string> { "Select Bank Account", "XXXXXXXX7777", "XXXXXXXX1234" }, page.Options("ddlBankacct1"));
+
+            // The request keeps the account itself, not its masked text.
+            page.PostBack("", ("ddlBankacct1", "555566667777#^#CU1"), ("txtAmount", "10"), ("cmdSubmit", "Submit"));
+            Assert.Equal("555566667777", SiteBrowser.Sql("SELECT sBankAccNo FROM tblTransferToClientRequest").Rows[0][0]);
         }
         #endregion
 
@@ -131,10 +135,12 @@ namespace PaymentGateway.Tests
         public void SubmittingTwiceStoresTwoRequestsAndQueuesTwoAlerts()
         {
             SiteBrowser page = new SiteBrowser().SignIn("U1", "NetNet");
-            page.PostBack("", ("txtAmount", "1500"), ("txtNarration", "Rent 'May'"), ("cmdSubmit", "Submit"));
+            page.PostBack("", ("txtAmount", "1500"), ("txtNarration", "Rent 'May' \\"), ("cmdSubmit", "Submit"));
             Assert.Matches("Your Transfer Request ID is \\d+", page.Text("lblMessage"));
             Assert.Equal("0", page.Selected("cmbExchangesel"));
             Assert.Equal(new List<string> { "Select Bank" }, page.Options("cmbBankSelection"));
+            // Refreshing posts the same submit again: it stores nothing more.
+            page.Resend();
 
             page.PostBack("cmbExchangesel", ("cmbExchangesel", "1"));
             page.PostBack("", ("txtAmount", "20.5"), ("txtNarration", "Fees"), ("cmdSubmit", "Submit"));
@@ -144,7 +150,7 @@ namespace PaymentGateway.Tests
             Assert.NotEqual(requests.Rows[0]["sRequestId"], requests.Rows[1]["sRequestId"]);
             Assert.Contains("Your Transfer Request ID is " + requests.Rows[1]["sRequestId"], page.Html);
             DataRow first = requests.Rows[0];
-            Assert.Equal(new object[] { 1500.00m, "U1", "Rent May", "1", "G1", "HDFC", "123456789", "Equity", "1500", "Initiated" },
+            Assert.Equal(new object[] { 1500.00m, "U1", "Rent May \\", "1", "G1", "HDFC", "123456789", "Equity", "1500", "Initiated" },
                 new[] { first["nAmount"], first["sClientId"], first["sNarration"], first["sProductId"], first["sGroupId"], first["sBankId"], first["sBankAccNo"], first["sProduct"], first["sAmount"], first["sStatus"] });
         }
 

@@ -193,7 +193,7 @@ namespace FT.PaymentGateway
 
                     df = new DataFetcher(FT.GenericBL.GenericConfigManager.PG_CONN_STRING);
 
-                    Session["update"] = Server.UrlEncode(DateTime.Now.ToString());
+                    Session["update"] = Server.UrlEncode(DateTime.Now.ToString("o"));
                     lblMessage.InnerText = "";
 
                     if (Session["UserID"] == null || Session["UserID"].ToString() == "")
@@ -295,6 +295,10 @@ namespace FT.PaymentGateway
         {
             try
             {
+                if (Convert.ToString(Session["update"]) != Convert.ToString(ViewState["update"]))
+                {
+                    return;
+                }
                 string strProductID = "";
                 int rowsAffected = 0;
                 string strInvoiceNo = "";
@@ -330,7 +334,7 @@ namespace FT.PaymentGateway
                 if (FT.GenericBL.PGConfigManager.PG_DynamicBankSelectionKeyForToClientAcnt == "ON")
                 {
                     strBankId = cmbBankSelection.SelectedValue.ToString();
-                    strBankAccNo = ddlBankacct1.SelectedItem.ToString();
+                    strBankAccNo = ddlBankacct1.SelectedValue.Split(new string[] { "#^#" }, StringSplitOptions.None)[0];
                 }
                 else
                 {
@@ -359,7 +363,7 @@ namespace FT.PaymentGateway
                     cmbExchangesel.SelectedIndex = 0;
                     cmbBankSelection.SelectedIndex = 0;
                     ddlBankacct1.SelectedIndex = 0;
-                    Session["update"] = Server.UrlEncode(DateTime.Now.ToString());
+                    Session["update"] = Server.UrlEncode(DateTime.Now.ToString("o"));
                 }
                 else
                 {

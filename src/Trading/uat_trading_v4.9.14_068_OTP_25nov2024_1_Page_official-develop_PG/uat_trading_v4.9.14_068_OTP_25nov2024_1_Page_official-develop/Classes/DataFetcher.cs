@@ -58,7 +58,7 @@ namespace GenericDBManipulation
         /// <summary>"Exec name 'a', 'b'" with each value's quotes doubled.</summary>
         internal static string ToExec(string strProcedure, params string[] strValues)
         {
-            return "Exec " + strProcedure + " '" + string.Join("', '", Array.ConvertAll(strValues, s => Convert.ToString(s).Replace("'", "''"))) + "'";
+            return "Exec " + strProcedure + " '" + string.Join("', '", Array.ConvertAll(strValues, s => (s ?? "").Replace("'", "''"))) + "'";
         }
 
         private void Execute(string strCommand, ref int rowsAffected, ref string strErrMsg, Action<MySqlCommand> run)
