@@ -83,7 +83,7 @@ namespace FT.PaymentGateway
                 IsTabletRequest = FT.Utility.IsTabletDevice();
                 strCSS = FT.Utility.IncludeCSS("Grid");
 
-                Label1.Text = strOtpMsg.ToString();
+                Label1.Text = strOtpMsg;
                 btnAuth.Text = FT.GenericBL.ConfigManager.AUTHENTICATE_BUTTON_CAPTION;
                 int rowsAffected = 0;
                 string strErrMsg = "";
@@ -108,20 +108,20 @@ namespace FT.PaymentGateway
                         Session["SessionID"] = FT.iNetNet.CommonMethods.GetSessionId(Convert.ToString(Session["UserID"]), Convert.ToString(Session["GroupId"]), 0);
                     }
                     hdUserId.Value = Convert.ToString(Session["UserID"]);
-                    strUserId = hdUserId.Value.ToString();
+                    strUserId = hdUserId.Value;
                     debugTrace.Append("UserId passed is: ").Append(this.strUserId);
 
                     hdProduct.Value = Convert.ToString(Session["Product"]);
-                    strProduct = hdProduct.Value.ToString();
+                    strProduct = hdProduct.Value;
                     debugTrace.Append("Product passed is: ").Append(this.strProduct);
 
                     hdGroupId.Value = Convert.ToString(Session["GroupId"]);
-                    strGroupId = hdGroupId.Value.ToString();
+                    strGroupId = hdGroupId.Value;
                     debugTrace.Append("GroupId passed is: ").Append(this.strGroupId);
 
                     // Get Key
                     hdKey.Value = Convert.ToString(Session["SessionID"]);
-                    strKey = hdKey.Value.ToString();
+                    strKey = hdKey.Value;
                     debugTrace.Append("Key passed is: ").Append(this.strKey);
 
                     // Get the session for SSO
@@ -266,7 +266,7 @@ namespace FT.PaymentGateway
                         {
                             string strDisclaimerMessage = dtDisclaimerDetails.Rows[0][1].ToString();
                             clientModuleDisclaimerAnchorTag = (HtmlGenericControl)FindControl("CustArea11");
-                            clientModuleDisclaimerAnchorTag.InnerHtml = strDisclaimerMessage.ToString();
+                            clientModuleDisclaimerAnchorTag.InnerHtml = strDisclaimerMessage;
                         }
                     }
 
@@ -302,14 +302,13 @@ namespace FT.PaymentGateway
                 string strProductID = "";
                 int rowsAffected = 0;
                 string strInvoiceNo = "";
-                string strInvoiceId = "";
                 string strErrMsg = "";
                 string strCommand = "";
                 string strBankId = string.Empty;
                 string strBankAccNo = string.Empty;
                 df = new DataFetcher(FT.GenericBL.GenericConfigManager.PG_CONN_STRING);
                 DataSet periodDS = new DataSet();
-                periodDS = df.ExecuteDataSet("Exec stp_GetMappedPGPeriodicity '" + EscapeSqlValue(cmbExchangesel.SelectedValue.ToString()) + "', '1', '" + EscapeSqlValue(FT.SessionManager.GetLoggedinUser.ManagerVersion) + "'", ref rowsAffected, ref strErrMsg);
+                periodDS = df.ExecuteDataSet("Exec stp_GetMappedPGPeriodicity '" + EscapeSqlValue(cmbExchangesel.SelectedValue) + "', '1', '" + EscapeSqlValue(FT.SessionManager.GetLoggedinUser.ManagerVersion) + "'", ref rowsAffected, ref strErrMsg);
                 if (periodDS.Tables[0].Rows.Count == 0)
                 {
                     ClientScript.RegisterClientScriptBlock(typeof(TransferToClientAccount), "C", "<script language='javascript'>showPGErrorMsg('Please add atleast one periodicity for the selected Product');</script>");
@@ -317,23 +316,22 @@ namespace FT.PaymentGateway
                 }
                 string strClientId = this.Session["UserID"].ToString().Trim();
 
-                strNarration = txtNarration.Text.ToString().Trim();
+                strNarration = txtNarration.Text.Trim();
                 strNarration = strNarration.Replace("'", "");
 
-                strAmount = txtAmount.Text.ToString().Trim();
+                strAmount = txtAmount.Text.Trim();
 
                 const string SP2 = "Exec stp_GetUniqueTransferRequestID";
-                object o1 = df.ExecuteScalar(SP2, ref rowsAffected, ref strErrMsg);
-                strInvoiceNo = o1.ToString();
+                strInvoiceNo = df.ExecuteScalar(SP2, ref rowsAffected, ref strErrMsg).ToString();
 
-                strProductID = cmbExchangesel.SelectedValue.ToString();
+                strProductID = cmbExchangesel.SelectedValue;
                 string strModeId = "";
                 strErrMsg = "";
                 DateTime dtEntryDateTime = DateTime.UtcNow;
 
                 if (FT.GenericBL.PGConfigManager.PG_DynamicBankSelectionKeyForToClientAcnt == "ON")
                 {
-                    strBankId = cmbBankSelection.SelectedValue.ToString();
+                    strBankId = cmbBankSelection.SelectedValue;
                     strBankAccNo = ddlBankacct1.SelectedValue.Split(new string[] { "#^#" }, StringSplitOptions.None)[0];
                 }
                 else
@@ -668,9 +666,7 @@ namespace FT.PaymentGateway
                             Session["PG_DEFAULT_ACCNO"] = Convert.ToString(ds.Tables[0].Rows[0]["sAccountNo"]) + "#^#" + Convert.ToString(ds.Tables[0].Rows[0]["sCustomerId"]);
                             cmbBankSelection.SelectedValue = strDefaultBankDetails;
                             hidDefaultBank.Value = strDefaultBankDetails;
-                            object objSender = null;
-                            EventArgs eValue = null;
-                            cmbBankSelection_SelectedIndexChanged(objSender, eValue);
+                            cmbBankSelection_SelectedIndexChanged(null, null);
                         }
                         else
                         {
@@ -925,8 +921,7 @@ namespace FT.PaymentGateway
                             }
                         }
                     }
-                    strCommand = products.Trim();
-                    products = strCommand.Trim(',').Trim();
+                    products = products.Trim().Trim(',').Trim();
                     if (!string.IsNullOrEmpty(products))
                     {
                         dvTempProductForOdinOrnonOdin.RowFilter = "sProductId IN (" + products + ")";
