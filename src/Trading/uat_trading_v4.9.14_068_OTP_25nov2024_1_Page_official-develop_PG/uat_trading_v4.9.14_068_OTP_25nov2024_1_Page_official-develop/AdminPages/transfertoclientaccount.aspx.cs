@@ -204,13 +204,12 @@ namespace FT.PaymentGateway
                     sClientId = Session["UserID"].ToString();
                     const string SP2 = "Exec stp_GetDisclaimer";
 
-                    object o1 = df.ExecuteScalar(SP2, ref rowsAffected, ref strErrMsg);
+                    object objDisclaimer = df.ExecuteScalar(SP2, ref rowsAffected, ref strErrMsg);
                     if (rowsAffected != 0)
                     {
                         ErrorLog("TransferToClient", "Page_Load", strErrMsg, "Error.aspx");
                     }
-                    string strCustomerNameValue = o1.ToString().Trim();
-                    txtDisclaimer.Text += strCustomerNameValue;
+                    txtDisclaimer.Text += objDisclaimer.ToString().Trim();
 
                     if (objUser == null)
                     {
@@ -407,36 +406,36 @@ namespace FT.PaymentGateway
         private void FillBankProductMapping()
         {
             string allowedBankIds;
-            DataSet dtBankMapping = new DataSet();
+            DataSet dsBankMapping = new DataSet();
             try
             {
                 Database dbase = DatabaseFactory.CreateDatabase(GenericBL.GenericConfigManager.PG_CONN_STRING, true);
-                dtBankMapping = dbase.ExecuteDataSet("stp_PGGetBankListMappedToProduct");
+                dsBankMapping = dbase.ExecuteDataSet("stp_PGGetBankListMappedToProduct");
                 allowedBankIds = FT.GenericBL.GenericMethods.FormatStringinInQueryFormat(FT.GenericBL.PGConfigManager.PG_ALLOWEDBANKS);
-                DataView dvAllowedPGBanks = dtBankMapping.Tables[0].DefaultView;
+                DataView dvAllowedPGBanks = dsBankMapping.Tables[0].DefaultView;
                 dvAllowedPGBanks.RowFilter = "sBankId in (" + allowedBankIds + ")";
                 DataTable dtAllowedPGBankDetails = dvAllowedPGBanks.ToTable();
-                DataTable dtBankProductMapping = dtBankMapping.Tables[1];
-                DataTable dbProductbankIdConfig = dtBankProductMapping.Copy();
+                DataTable dtBankProductMapping = dsBankMapping.Tables[1];
+                DataTable dtProductBankIdConfig = dtBankProductMapping.Copy();
                 foreach (DataRow dr in dtBankProductMapping.Rows)
                 {
                     DataRow[] result = dtAllowedPGBankDetails.Select("sProductId = '" + dr["sProductId"] + "'" + " and sMasterBankId = '" + dr["sMasterBankId"] + "'");
                     if (result == null || result.Length == 0)
                     {
-                        DataRow[] afterconfig = dbProductbankIdConfig.Select("sProductId = '" + dr["sProductId"] + "'" + " and sMasterBankId = '" + dr["sMasterBankId"] + "'");
+                        DataRow[] afterconfig = dtProductBankIdConfig.Select("sProductId = '" + dr["sProductId"] + "'" + " and sMasterBankId = '" + dr["sMasterBankId"] + "'");
                         if (afterconfig != null)
                         {
-                            dbProductbankIdConfig.Rows.Remove(afterconfig[0]);
+                            dtProductBankIdConfig.Rows.Remove(afterconfig[0]);
                         }
                     }
                 }
 
-                DataSet dtAfterConfig = new DataSet();
-                dtAfterConfig.Tables.Add(dtAllowedPGBankDetails);
-                dtAfterConfig.Tables.Add(dbProductbankIdConfig);
-                dtAfterConfig.Tables.Add(dtBankMapping.Tables[2].Copy());
+                DataSet dsAfterConfig = new DataSet();
+                dsAfterConfig.Tables.Add(dtAllowedPGBankDetails);
+                dsAfterConfig.Tables.Add(dtProductBankIdConfig);
+                dsAfterConfig.Tables.Add(dsBankMapping.Tables[2].Copy());
 
-                Session.Add("BankProductMapping", dtAfterConfig);
+                Session.Add("BankProductMapping", dsAfterConfig);
             }
             catch (Exception ex)
             {
@@ -724,7 +723,7 @@ namespace FT.PaymentGateway
 
         }
 
-        private void ErrorLog1(DataFetcher df, string strPageName, string strMethodName, string strErrMsg, string strRedirectUrl)
+        private void ErrorLog(DataFetcher df, string strPageName, string strMethodName, string strErrMsg, string strRedirectUrl)
         {
             GenericBL.ErrorLog.WriteLog(strPageName, strMethodName, strErrMsg);
             if (df.IsConnected)
@@ -891,13 +890,13 @@ namespace FT.PaymentGateway
                             dvTradingMkt.RowFilter = "nMarketSegmentId IN (" + strMktSegmentIds + ")";
                         }
                     }
-                    DataView dvTempProdut = dvExchange.ToTable().Copy().DefaultView;
+                    DataView dvTempProduct = dvExchange.ToTable().Copy().DefaultView;
                     DataView dvTempProductForOdinOrnonOdin = dvExchange.ToTable().Copy().DefaultView;
                     if (strMktSegmentIds.Trim() != string.Empty && dvExchange.Count > 0)
                     {
                         if (objUser.OdinUser || objUser.LoginThroughOdin)
                         {
-                            dvTempProdut.RowFilter = "bSystemProduct='True'";
+                            dvTempProduct.RowFilter = "bSystemProduct='True'";
                             dvTempProductForOdinOrnonOdin.RowFilter = "bSystemProduct='False'";
                         }
                     }
@@ -931,7 +930,7 @@ namespace FT.PaymentGateway
                         dvTempProductForOdinOrnonOdin.RowFilter = "sProductId IN (0)";
                     }
 
-                    DataTable dt1 = dvTempProdut.ToTable().Copy();
+                    DataTable dt1 = dvTempProduct.ToTable().Copy();
                     DataTable dt2 = dvTempProductForOdinOrnonOdin.ToTable().Copy();
                     dt1.Merge(dt2);
                     dvExchange = dt1.Copy().DefaultView;
@@ -1021,11 +1020,11 @@ namespace FT.PaymentGateway
             }
             catch (System.Threading.ThreadAbortException ex)
             {
-                ErrorLog1(df, "TransferToClient.aspx", "cmbExchangesel_SelectedIndexChanged", ex.Message, "Error.aspx");
+                ErrorLog(df, "TransferToClient.aspx", "cmbExchangesel_SelectedIndexChanged", ex.Message, "Error.aspx");
             }
             catch (Exception ex)
             {
-                ErrorLog1(df, "TransferToClient.aspx", "cmbExchangesel_SelectedIndexChanged", ex.Message, "Error.aspx");
+                ErrorLog(df, "TransferToClient.aspx", "cmbExchangesel_SelectedIndexChanged", ex.Message, "Error.aspx");
             }
         }
 
