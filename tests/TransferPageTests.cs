@@ -17,7 +17,7 @@ namespace PaymentGateway.Tests
             return browser.Url.AbsolutePath == "/AdminPages/Error.aspx";
         }
 
-        #region Job 1: open the page
+        #region Opening the page
         [Fact]
         public void OpeningThePageListsTheUsersProductsBanksAndDefaultAccount()
         {
@@ -45,7 +45,7 @@ namespace PaymentGateway.Tests
         }
         #endregion
 
-        #region Job 2: the session guard
+        #region The session guard
         [Fact]
         public void ASecondSignInRefusesTheFirstNetNetSessionButAnSsoProductFindsItsSession()
         {
@@ -87,7 +87,7 @@ namespace PaymentGateway.Tests
         }
         #endregion
 
-        #region Jobs 3 and 4: choose a product, then a bank
+        #region Choosing a product, then a bank
         [Fact]
         public void ChoosingAProductListsItsBanksAndSelectProductClearsThem()
         {
@@ -130,7 +130,7 @@ namespace PaymentGateway.Tests
         }
         #endregion
 
-        #region Jobs 5 and 6: submit, clear
+        #region Submit and clear
         [Fact]
         public void SubmittingTwiceStoresTwoRequestsAndQueuesTwoAlerts()
         {
